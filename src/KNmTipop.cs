@@ -584,7 +584,11 @@ namespace KNmTipopBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Replaces com without closing the previous channel.
+            // Aborts the previous channel, which a failed call may have left faulted, before replacing com.
+            if (com != null)
+            {
+                ((System.ServiceModel.IClientChannel)com).Abort();
+            }
             com = new ServiceWrapper<KNmTipopBD.ServiceReference.IAppServerWcf>(valueA, valueB).Channel;
         }
 
