@@ -39,8 +39,7 @@ namespace KNmTipopBD
                 // The ref argument is copied into a local and written back only after the call
                 // returns, so OwnerData keeps its old value if the call throws.
                 object tempRefOwnerData = OwnerData;
-                var _with1 = this;
-                object CVariant = _with1.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref tempRefOwnerData);
+                object CVariant = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref tempRefOwnerData);
                 OwnerData = tempRefOwnerData;
                 // A null result is returned to COM as DBNull.Value, so the caller receives a
                 // Variant Null rather than Empty.
@@ -231,8 +230,7 @@ namespace KNmTipopBD
             try
             {
                 object tempRefOwnerData = OwnerData;
-                var _with2 = this;
-                object CVariant = _with2.com.AS_GetParams(ProviderName, ref tempRefOwnerData);
+                object CVariant = com.AS_GetParams(ProviderName, ref tempRefOwnerData);
                 OwnerData = tempRefOwnerData;
                 return CVariant;
             }
@@ -263,8 +261,7 @@ namespace KNmTipopBD
             try
             {
                 object tempRefOwnerData = OwnerData;
-                var _with3 = this;
-                object CVariant = _with3.com.AS_RowRequest(ProviderName, Row, RequestType, ref tempRefOwnerData);
+                object CVariant = com.AS_RowRequest(ProviderName, Row, RequestType, ref tempRefOwnerData);
                 OwnerData = tempRefOwnerData;
                 return CVariant;
             }
@@ -294,12 +291,11 @@ namespace KNmTipopBD
         {
             try
             {
-                var _with4 = this;
                 object tempRefParams = Params;
                 object tempRefOwnerData = OwnerData;
                 // AS_Execute never reconnects. A dropped connection reaches the caller as a
                 // COMException carrying the WCF message.
-                _with4.com.AS_Execute(ProviderName, CommandText, ref tempRefParams, ref tempRefOwnerData);
+                com.AS_Execute(ProviderName, CommandText, ref tempRefParams, ref tempRefOwnerData);
                 Params = tempRefParams;
                 OwnerData = tempRefOwnerData;
             }
@@ -328,8 +324,7 @@ namespace KNmTipopBD
                 // The payload is stored before the cast and the call, so a reconnect can reuse it
                 // even if this login attempt fails.
                 g_data_in = p_data_in;
-                object[] _with5 = (object[])p_data_in;
-                int tempProgramLogin = com.ProgramLogin(_with5, out object[] p_data_out_temp, out p_txtError);
+                int tempProgramLogin = com.ProgramLogin((object[])p_data_in, out object[] p_data_out_temp, out p_txtError);
                 p_data_out = p_data_out_temp;
                 return tempProgramLogin;
             }
@@ -448,8 +443,7 @@ namespace KNmTipopBD
         {
             try
             {
-                object[] _with6 = (object[])pArrPrograma;
-                com.BuscarPathProgramaArreglo(_with6, pStParams, pStTipUsua, pStCodUsua, out object[] pDataOUT_temp);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out object[] pDataOUT_temp);
                 pDataOUT = pDataOUT_temp;
             }
             catch (System.ServiceModel.FaultException ex)
@@ -528,8 +522,7 @@ namespace KNmTipopBD
             try
             {
                 object[] arrData = (object[])pDataIN;
-                var _with7 = this;
-                int varResult = _with7.com.EjecutarSQL(arrData, out object[] pDataOUT_temp, out pStError);
+                int varResult = com.EjecutarSQL(arrData, out object[] pDataOUT_temp, out pStError);
                 pDataOUT = pDataOUT_temp;
                 return varResult;
             }
