@@ -336,13 +336,13 @@ namespace KNmTipopBD
             {
                 // Connection and timeout failures do not throw here. They return 0 with the
                 // message in p_txtError, and p_data_out is set to a boxed 0.
-                p_data_out = (object)0;
+                p_data_out = 0;
                 p_txtError = commEx.Message;
                 return 0; // => ERROR
             }
             catch (TimeoutException timeEx)
             {
-                p_data_out = (object)0;
+                p_data_out = 0;
                 p_txtError = timeEx.Message;
                 return 0; // => ERROR
             }
@@ -471,8 +471,7 @@ namespace KNmTipopBD
                 // pDataIN must be an object[]. Any other type throws InvalidCastException, which
                 // becomes a COMException through the last catch.
                 object[] arrData = (object[])pDataIN;
-                int tempGenerarRMT = com.GenerarRMT(arrData);
-                return tempGenerarRMT;
+                return com.GenerarRMT(arrData);
             }
             catch (System.ServiceModel.FaultException ex)
             {
