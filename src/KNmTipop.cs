@@ -56,7 +56,7 @@ namespace KNmTipopBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (System.ServiceModel.CommunicationException commEx)
+            catch (System.ServiceModel.CommunicationException)
             {
                 // After a dropped connection the channel is rebuilt and the session logged in
                 // again, then the call is tried once more. A second failure escapes this method
@@ -74,7 +74,7 @@ namespace KNmTipopBD
                     return CVariant;
                 }
             }
-            catch (TimeoutException timeEx)
+            catch (TimeoutException)
             {
                 // Unlike most other methods, a timeout here also reconnects and retries instead of
                 // throwing.
@@ -136,7 +136,7 @@ namespace KNmTipopBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (System.ServiceModel.CommunicationException commEx)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 object tempRefOwnerData2 = OwnerData;
@@ -145,7 +145,7 @@ namespace KNmTipopBD
                 Params = "";
                 return CVariant;
             }
-            catch (TimeoutException timeEx)
+            catch (TimeoutException)
             {
                 // The retry sends the varParams array, which the earlier attempt may already have
                 // changed through its ref argument.
@@ -183,7 +183,7 @@ namespace KNmTipopBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (System.ServiceModel.CommunicationException commEx)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 return com.AS_DataRequest(ProviderName, arrData);
@@ -210,7 +210,7 @@ namespace KNmTipopBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (System.ServiceModel.CommunicationException commEx)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetProviderNames();
@@ -238,7 +238,7 @@ namespace KNmTipopBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (System.ServiceModel.CommunicationException commEx)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 object tempRefOwnerData2 = OwnerData;
@@ -269,7 +269,7 @@ namespace KNmTipopBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (System.ServiceModel.CommunicationException comm)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 object tempRefOwnerData2 = OwnerData;
@@ -529,7 +529,7 @@ namespace KNmTipopBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (System.ServiceModel.CommunicationException commEx)
+            catch (System.ServiceModel.CommunicationException)
             {
                 // The retry reuses the original pDataIN. If it fails again, the exception is not
                 // wrapped as a COMException.
@@ -539,7 +539,7 @@ namespace KNmTipopBD
                 pDataOUT = pDataOUT_temp;
                 return varResult;
             }
-            catch (TimeoutException ex)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 object[] arrData = (object[])pDataIN;
